@@ -388,7 +388,7 @@ namespace Evnodor.ViewModel
                 PromptMsg = msg;
                 // The name is lowercased to match the keys stored in _systemColors.
                 brush = brush?.ToLowerInvariant();
-                if (!_systemColors.ContainsKey(brush))
+                if (brush == null || !_systemColors.ContainsKey(brush))
                 {
                     brush = "AliceBlue".ToLowerInvariant();
                 }
