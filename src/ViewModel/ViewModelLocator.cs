@@ -5,12 +5,12 @@ namespace Evnodor.ViewModel
 {
     public class ViewModelLocator
     {
-        private static ViewModelLocator _object;
+        private static ViewModelLocator _instance;
 
         /// <summary>
         /// Lazily created and not locked, so it is meant for first use on one thread.
         /// </summary>
-        public static ViewModelLocator Instance => _object ?? (_object = new ViewModelLocator());
+        public static ViewModelLocator Instance => _instance ?? (_instance = new ViewModelLocator());
       
         /// <summary>
         /// Registers MainViewModel with SimpleIoc. Creating a second locator registers it again.
