@@ -318,7 +318,7 @@ namespace Evnodor.ViewModel
         {
             AgCustomHelperEx.InvokeEx(Application.Current.Dispatcher, () =>
             {
-                if (ObservableCollection != null && ObservableCollection.AsEnumerable().All(c => c.Item != itemName))
+                if (ObservableCollection != null && ObservableCollection.All(c => c.Item != itemName))
                 {
                     ObservableCollection.Add(new TestItem
                     {
@@ -346,7 +346,7 @@ namespace Evnodor.ViewModel
                 var testItems = JsonConvert.DeserializeObject<IEnumerable<TestItem>>(jsonList);
                 foreach (var item in testItems)
                 {
-                    if (ObservableCollection != null && ObservableCollection.AsEnumerable().All(c => c.Item != item.Item))
+                    if (ObservableCollection != null && ObservableCollection.All(c => c.Item != item.Item))
                     {
                         ObservableCollection.Add(new TestItem
                         {
@@ -683,8 +683,7 @@ namespace Evnodor.ViewModel
         {
             if (!String.IsNullOrEmpty(propertyName))
             {
-                PropertyInfo prop = typeof(MainViewModel).GetProperty(propertyName);
-                return prop;
+                return typeof(MainViewModel).GetProperty(propertyName);
             }
 
             return null;
